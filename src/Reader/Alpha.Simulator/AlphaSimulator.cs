@@ -99,8 +99,7 @@ namespace Brimerel.MIP.Reader.Alpha.Simulator
 
             if (values != null)
             {
-                var provider = CreateResultProvider(values);
-                ControllerInstance.SetResultProvider(provider);
+                ControllerInstance.SetResultProvider(CreateResultProvider(values));
             }
             else
             {
@@ -115,8 +114,7 @@ namespace Brimerel.MIP.Reader.Alpha.Simulator
                 return;
             }
 
-            var statusCodes = new[] { statusCode };
-            ControllerInstance.SetPendingStatus(statusCodes);
+            ControllerInstance.SetPendingStatus(new[] { statusCode });
         }
 
         void ISimulatorController.SetNextCommandStatus(int statusCode)
@@ -126,8 +124,7 @@ namespace Brimerel.MIP.Reader.Alpha.Simulator
                 return;
             }
 
-            var statusCodes = new[] { statusCode };
-            ControllerInstance.SetNextCommandStatus(statusCodes);
+            ControllerInstance.SetNextCommandStatus(new[] { statusCode });
         }
 
         #endregion Public Methods
